@@ -90,9 +90,7 @@ namespace Agilent.SA.Mmr
             // null otherwise and nothing else here reads them.
             if (IoUtils.AudioInputIsLicensed)
             {
-                // Audio measurements get the bare assembly version, while the other measurements
-                // get the application name joined with the version.
-                AddAudioMeasurements(appVersion);
+                AddAudioMeasurements(strVersion);
             }
 
             // set the default count active measurement

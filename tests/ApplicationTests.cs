@@ -65,5 +65,22 @@ namespace Mmr.Tests
             measurements["TRFLevel"]["Span"] = 1e6;
             Assert.Null(measurements["RFPower"]["Span"]);
         }
+
+        [Fact]
+        public void AudioMeasurementsShareOneAudioConfigAndGetTheApplicationId()
+        {
+            Host.RegisterServices();
+            ApplicationBase app = Host.Load(null);
+            string appId = app.Measurements[0].AppId;
+
+            typeof(MmrApplication).GetMethod("AddAudioMeasurements", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(app, new object[] { appId });
+
+            var audio = app.Measurements.Skip(4).ToList();
+            Assert.Equal(new[] { "AUDFreq", "AUDLevel", "AUDDist", "AUDSinad" }, audio.Select(m => m.Name));
+            Assert.All(audio, m => Assert.Equal("Mmr1.0", m.AppId));
+            Assert.All(audio, m => Assert.Same(audio[0].Config, m.Config));
+            Assert.True(audio[0].Config.SupportAudioInput);
+        }
     }
 }
