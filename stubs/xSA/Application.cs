@@ -29,6 +29,9 @@ namespace Agilent.SA.Application
 
         protected ScpiExtender _scpiExtender = new ScpiExtender();
 
+        /// <summary>The sharing table that StateSharing.Configure gave; null until then.</summary>
+        internal Hashtable ConfiguredSharing { get; set; }
+
         public string ApplicationName { get; set; }
 
         public Hashtable DataDictionary { get; } = new Hashtable();
@@ -113,22 +116,20 @@ namespace Agilent.SA.Application
     /// <summary>Copies a shared parameter that one measurement sets to the application's others.</summary>
     public static class StateSharing
     {
-        private static readonly Dictionary<IApplication, Hashtable> Tables = new Dictionary<IApplication, Hashtable>();
-
         public static void Configure(IApplication app, Hashtable sharingTable)
         {
-            Tables[app] = sharingTable;
+            ((ApplicationBase)app).ConfiguredSharing = sharingTable;
         }
 
         internal static void Share(MeasurementBase source, string key, object value)
         {
-            Hashtable table;
-            SharingInfo info = Tables.TryGetValue(source.Application, out table) ? table[key] as SharingInfo : null;
+            ApplicationBase app = (ApplicationBase)source.Application;
+            SharingInfo info = app.ConfiguredSharing?[key] as SharingInfo;
             if (info == null || info.IgnoredIn.Contains(source.Name))
             {
                 return;
             }
-            foreach (MeasurementBase measurement in ((ApplicationBase)source.Application).Measurements)
+            foreach (MeasurementBase measurement in app.Measurements)
             {
                 if (measurement != source && !info.IgnoredIn.Contains(measurement.Name))
                 {
