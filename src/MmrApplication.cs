@@ -75,7 +75,7 @@ namespace Agilent.SA.Mmr
 
             // Uses Assembly version to set app ID; if assembly version=1.0.0.0, this will set
             // Mmr1.0 in the capabilities string.
-            AssemblySettings settings = new AssemblySettings() as AssemblySettings;
+            AssemblySettings settings = new AssemblySettings();
             // The version string is appended to "Mmr" to form the ID passed to each measurement,
             // e.g. "Mmr" plus "1.0" gives "Mmr1.0".
             string appVersion = settings["ApplicationVersion"];
