@@ -273,9 +273,6 @@ namespace Agilent.SA.Mmr
             node = ScpiUtil.FindOrCreateChildNode(theTree, ":CALibration:PMETer:CAL");
             node.AddChild("STATe", null, query);
 
-            // This list data element is not passed to any query below.
-            ListDataElement dataElement = new ListDataElement(new int[1]);
-
             // The ZCAL query returns a list of ints, written element by element, with each element
             // formatted as a decimal integer.
             ListParameter paramList = new ListParameter(new ListDataElement(new ListValue(new int[0])));
@@ -287,7 +284,7 @@ namespace Agilent.SA.Mmr
             query = new ScpiQuery(null, action, paramList);
             // The node is found or created, so a path already added by the base tree gets the
             // STATe child instead of a second node.
-            node = ScpiUtil.FindOrCreateChildNode(theTree, ":CALibration:PMETer:ZCAL"); ;
+            node = ScpiUtil.FindOrCreateChildNode(theTree, ":CALibration:PMETer:ZCAL");
             node.AddChild("STATe", null, query);
         }
 

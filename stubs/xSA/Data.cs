@@ -23,8 +23,6 @@ namespace Keysight.SA.Data
     public class ListDataElement : DataElement
     {
         public ListDataElement(ListValue value) { Value = value; }
-
-        public ListDataElement(Array values) : this(new ListValue(values)) { }
     }
 
     /// <summary>A list of values, held as a typed array.</summary>
