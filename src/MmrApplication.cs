@@ -108,7 +108,7 @@ namespace Agilent.SA.Mmr
             zeroAct.CallbackDelegate = new Action(ZeroPowerMeter);
             // The zero, calibrate and zero-plus-calibrate actions are bound to SCPI paths when the
             // application is built, before Initialize runs.
-            _scpiExtender.SetImmediateActionCommand(zeroAct, ":CALibration:PMETer:ZERO");
+            ScpiExtender.SetImmediateActionCommand(zeroAct, ":CALibration:PMETer:ZERO");
 
             var calAct = new ImmediateAction();
             calAct.CallbackDelegate = new Action(CalPowerMeter);
