@@ -248,7 +248,7 @@ namespace Agilent.SA.Mmr
 
         private delegate void PowerMeterQueryDelegate(out int val);
 
-        private delegate void PowerMeterListQueryDelegate(out ListValue ListValue);
+        private delegate void PowerMeterListQueryDelegate(out ListValue val);
 
         /// <summary>
         /// Creates grammar for power meter commands and queries.
