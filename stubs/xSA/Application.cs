@@ -27,7 +27,7 @@ namespace Agilent.SA.Application
 
         protected Hashtable _sharingTable = new Hashtable();
 
-        protected ScpiExtender _scpiExtender = new ScpiExtender();
+        private ScpiExtender _scpiExtender = new ScpiExtender();
 
         /// <summary>The sharing table that StateSharing.Configure gave; null until then.</summary>
         internal Hashtable ConfiguredSharing { get; set; }
